@@ -1,5 +1,5 @@
 using System.Windows;
-using SurfaceARDrone.TabletteClient.ViewModels;
+using SurfaceARDrone.SurfaceClient.ViewModels;
 using System.Windows.Threading;
 
 namespace SurfaceARDrone.TabletteClient
