@@ -22,17 +22,17 @@ namespace PriviZa.SurfaceV1Client {
 
         internal System.Windows.Controls.Image logos;
         internal Microsoft.Surface.Presentation.Controls.SurfaceButton startButton;
-        internal PriviZa.SurfaceV1Client.Controls.HalfMoonSelector selectorHand;
+        internal SurfaceARDrone.SurfaceClient.Controls.HalfMoonSelector selectorHand;
         internal System.Windows.Shapes.Rectangle videoFlux;
         internal Microsoft.Surface.Presentation.Controls.SurfaceButton stopButton;
         internal System.Windows.Controls.Grid ecranTableau;
         internal System.Windows.Controls.Image imgFondTableau;
         internal System.Windows.Controls.Image logoJaldato;
         internal System.Windows.Controls.TextBlock txtAltitude;
-        internal PriviZa.SurfaceV1Client.Controls.LinearStickAnalogique stickAltitude;
+        internal SurfaceARDrone.SurfaceClient.Controls.LinearStickAnalogique stickAltitude;
         internal System.Windows.Controls.TextBlock txtRotation;
-        internal PriviZa.SurfaceV1Client.Controls.LinearStickAnalogique stickRotation;
-        internal PriviZa.SurfaceV1Client.Controls.StickAnalogique stickMove;
+        internal SurfaceARDrone.SurfaceClient.Controls.LinearStickAnalogique stickRotation;
+        internal SurfaceARDrone.SurfaceClient.Controls.StickAnalogique stickMove;
         internal Microsoft.Surface.Presentation.Controls.SurfaceButton switchButton;
         internal System.Windows.Controls.Grid ecranIndicateurs;
 
@@ -46,9 +46,9 @@ namespace PriviZa.SurfaceV1Client {
         public SurfaceWindowMain() {
             // Set before InitializeComponent so the markup's bindings resolve against the shared
             // view model as soon as they are created.
-            this.DataContext = PriviZa.SurfaceV1Client.ViewModels.MainViewModel.Instance;
+            this.DataContext = SurfaceARDrone.SurfaceClient.ViewModels.MainViewModel.Instance;
             // The shared view model keeps a reference to this window through this handler.
-            PriviZa.SurfaceV1Client.ViewModels.MainViewModel.Instance.PropertyChanged += this.InstancePropertyChanged;
+            SurfaceARDrone.SurfaceClient.ViewModels.MainViewModel.Instance.PropertyChanged += this.InstancePropertyChanged;
             this.InitializeComponent();
         }
         
@@ -56,7 +56,7 @@ namespace PriviZa.SurfaceV1Client {
 	        base.OnClosing(e);
 	        
             // Closing the window shuts down the drone link, after the base handler has run.
-            PriviZa.SurfaceV1Client.ViewModels.MainViewModel.Instance.Shutdown();
+            SurfaceARDrone.SurfaceClient.ViewModels.MainViewModel.Instance.Shutdown();
         }
         
         private void InstancePropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
@@ -65,7 +65,7 @@ namespace PriviZa.SurfaceV1Client {
             // storyboard on the window's dispatcher, so it starts on the UI thread whatever thread
             // raised the event. A missing key or a resource that is not a Storyboard gives null
             // from the cast.
-            if (e.PropertyName == "EmergencyMode" && !PriviZa.SurfaceV1Client.ViewModels.MainViewModel.Instance.EmergencyMode)
+            if (e.PropertyName == "EmergencyMode" && !SurfaceARDrone.SurfaceClient.ViewModels.MainViewModel.Instance.EmergencyMode)
                 this.Dispatcher.BeginInvoke(new Action(() => BeginStoryboard(Resources["TableauToStartStoryboard"] as Storyboard)));
         }
 
@@ -102,7 +102,7 @@ namespace PriviZa.SurfaceV1Client {
                 this.startButton = ((Microsoft.Surface.Presentation.Controls.SurfaceButton)(target));
                 return;
             case 3:
-                this.selectorHand = ((PriviZa.SurfaceV1Client.Controls.HalfMoonSelector)(target));
+                this.selectorHand = ((SurfaceARDrone.SurfaceClient.Controls.HalfMoonSelector)(target));
                 return;
             case 4:
                 this.videoFlux = ((System.Windows.Shapes.Rectangle)(target));
@@ -123,16 +123,16 @@ namespace PriviZa.SurfaceV1Client {
                 this.txtAltitude = ((System.Windows.Controls.TextBlock)(target));
                 return;
             case 10:
-                this.stickAltitude = ((PriviZa.SurfaceV1Client.Controls.LinearStickAnalogique)(target));
+                this.stickAltitude = ((SurfaceARDrone.SurfaceClient.Controls.LinearStickAnalogique)(target));
                 return;
             case 11:
                 this.txtRotation = ((System.Windows.Controls.TextBlock)(target));
                 return;
             case 12:
-                this.stickRotation = ((PriviZa.SurfaceV1Client.Controls.LinearStickAnalogique)(target));
+                this.stickRotation = ((SurfaceARDrone.SurfaceClient.Controls.LinearStickAnalogique)(target));
                 return;
             case 13:
-                this.stickMove = ((PriviZa.SurfaceV1Client.Controls.StickAnalogique)(target));
+                this.stickMove = ((SurfaceARDrone.SurfaceClient.Controls.StickAnalogique)(target));
                 return;
             case 14:
                 this.switchButton = ((Microsoft.Surface.Presentation.Controls.SurfaceButton)(target));
