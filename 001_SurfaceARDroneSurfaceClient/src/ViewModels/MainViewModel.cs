@@ -378,7 +378,7 @@ namespace SurfaceARDrone.SurfaceClient.ViewModels
 
             set
             {
-                if (value != DroneController.DroneInput.Gaz)
+                if (value != this.StickAltitudeValue)
                 {
                     DroneController.DroneInput.Gaz = Convert.ToSingle(value) * -1;
                     this.OnPropertyChanged("StickAltitudeValue");
@@ -398,7 +398,7 @@ namespace SurfaceARDrone.SurfaceClient.ViewModels
 
             set
             {
-                if (value != DroneController.DroneInput.Yaw)
+                if (value != this.StickRotateValue)
                 {
                     DroneController.DroneInput.Yaw = Convert.ToSingle(value) * -1;
                     this.OnPropertyChanged("StickRotateValue");
