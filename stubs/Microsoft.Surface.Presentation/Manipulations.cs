@@ -1,6 +1,7 @@
 // Stand-in for the Microsoft Surface SDK's manipulations (namespace
 // Microsoft.Surface.Presentation.Manipulations), a device platform that no registry serves. A tracked
-// contact follows the mouse across its window until its button is released.
+// contact follows the mouse across its window while its button is held. A finger lifts when the button
+// is released; a tag stays on the table where it is let go, until the next press of its button lifts it.
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -94,6 +95,7 @@ namespace Microsoft.Surface.Presentation.Manipulations
             m_oContact = null;
             m_oWindow.PreviewMouseMove -= WindowPreviewMouseMove;
             m_oWindow.PreviewMouseUp -= WindowPreviewMouseUp;
+            m_oWindow.PreviewMouseDown -= WindowPreviewMouseDown;
             if (Mouse.Captured == m_oWindow)
                 Mouse.Capture(null);
 
@@ -118,8 +120,31 @@ namespace Microsoft.Surface.Presentation.Manipulations
 
         private void WindowPreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            if (e.ChangedButton == m_oContact.Button)
+            if (e.ChangedButton != m_oContact.Button)
+                return;
+
+            if (!m_oContact.IsTagRecognized)
+            {
                 CompleteManipulation();
+                return;
+            }
+
+            // The tag lies where it was let go: it no longer moves, and the mouse is free for fingers.
+            m_oWindow.PreviewMouseMove -= WindowPreviewMouseMove;
+            m_oWindow.PreviewMouseUp -= WindowPreviewMouseUp;
+            m_oWindow.PreviewMouseDown += WindowPreviewMouseDown;
+            if (Mouse.Captured == m_oWindow)
+                Mouse.Capture(null);
+        }
+
+        private void WindowPreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ChangedButton != m_oContact.Button)
+                return;
+
+            // The press lifts the lying tag and makes no new contact.
+            e.Handled = true;
+            CompleteManipulation();
         }
     }
 }

@@ -173,6 +173,9 @@ namespace SurfaceARDrone.API
                         break;
                     case ControlState.CTRL_FLYING:
                         s_iAltitude = Math.Max(0, s_iAltitude + (int)(DroneInput.Gaz * CLIMB_MM_PER_TICK));
+                        // Flown down to the ground, the drone crashes: in emergency, with its motors cut.
+                        if (s_iAltitude == 0)
+                            s_eState = ControlState.CTRL_DEFAULT;
                         break;
                     case ControlState.CTRL_LANDING:
                         s_iAltitude = Math.Max(0, s_iAltitude - CLIMB_MM_PER_TICK);
