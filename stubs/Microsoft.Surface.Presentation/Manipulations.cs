@@ -93,11 +93,8 @@ namespace Microsoft.Surface.Presentation.Manipulations
                 return;
 
             m_oContact = null;
-            m_oWindow.PreviewMouseMove -= WindowPreviewMouseMove;
-            m_oWindow.PreviewMouseUp -= WindowPreviewMouseUp;
+            StopFollowing();
             m_oWindow.PreviewMouseDown -= WindowPreviewMouseDown;
-            if (Mouse.Captured == m_oWindow)
-                Mouse.Capture(null);
 
             if (Affine2DManipulationCompleted != null)
                 Affine2DManipulationCompleted(this, new Affine2DOperationCompletedEventArgs());
@@ -130,9 +127,14 @@ namespace Microsoft.Surface.Presentation.Manipulations
             }
 
             // The tag lies where it was let go: it no longer moves, and the mouse is free for fingers.
+            StopFollowing();
+            m_oWindow.PreviewMouseDown += WindowPreviewMouseDown;
+        }
+
+        private void StopFollowing()
+        {
             m_oWindow.PreviewMouseMove -= WindowPreviewMouseMove;
             m_oWindow.PreviewMouseUp -= WindowPreviewMouseUp;
-            m_oWindow.PreviewMouseDown += WindowPreviewMouseDown;
             if (Mouse.Captured == m_oWindow)
                 Mouse.Capture(null);
         }
