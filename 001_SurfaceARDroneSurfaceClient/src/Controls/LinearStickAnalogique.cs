@@ -183,6 +183,11 @@ namespace SurfaceARDrone.SurfaceClient.Controls
             double l_dHeight = this.ActualHeight / 2;
             double l_dRatio = Value;
 
+            // Before the template is applied there is no knob to place; OnRenderSizeChanged places
+            // it later.
+            if (m_oPartStick == null)
+                return;
+
             // This brings Value back to -1..1.
             l_dRatio = l_dRatio / Sensibility;
 

@@ -336,6 +336,13 @@ namespace SurfaceARDrone.SurfaceClient.Controls
             double valueX = this.ValueX;
             double valueY = this.ValueY;
 
+            // Before the template is applied there is no knob to place; OnRenderSizeChanged places
+            // it later.
+            if (this.m_oPartStick == null)
+            {
+                return;
+            }
+
             double demiLargeur = this.ActualWidth / 2;
             double demiHauteur = this.ActualHeight / 2;
 
