@@ -16,6 +16,7 @@ namespace SurfaceARDrone.SurfaceClient
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
             base.OnClosing(e);
+            MainViewModel.Instance.PropertyChanged -= InstancePropertyChanged;
             MainViewModel.Instance.Shutdown();
         }
 

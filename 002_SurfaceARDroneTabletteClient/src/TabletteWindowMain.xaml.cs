@@ -17,6 +17,7 @@ namespace SurfaceARDrone.TabletteClient
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
             base.OnClosing(e);
+            MainViewModel.Instance.PropertyChanged -= InstancePropertyChanged;
             MainViewModel.Instance.Shutdown();
         }
 

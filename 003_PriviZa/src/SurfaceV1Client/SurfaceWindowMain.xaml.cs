@@ -47,7 +47,8 @@ namespace PriviZa.SurfaceV1Client {
             // Set before InitializeComponent so the markup's bindings resolve against the shared
             // view model as soon as they are created.
             this.DataContext = SurfaceARDrone.SurfaceClient.ViewModels.MainViewModel.Instance;
-            // The shared view model keeps a reference to this window through this handler.
+            // The shared view model keeps a reference to this window through this handler until
+            // the window closes.
             SurfaceARDrone.SurfaceClient.ViewModels.MainViewModel.Instance.PropertyChanged += this.InstancePropertyChanged;
             this.InitializeComponent();
         }
@@ -55,7 +56,9 @@ namespace PriviZa.SurfaceV1Client {
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e) {
 	        base.OnClosing(e);
 	        
-            // Closing the window shuts down the drone link, after the base handler has run.
+            // Closing the window lets go of the view model and shuts down the drone link, after the
+            // base handler has run.
+            SurfaceARDrone.SurfaceClient.ViewModels.MainViewModel.Instance.PropertyChanged -= this.InstancePropertyChanged;
             SurfaceARDrone.SurfaceClient.ViewModels.MainViewModel.Instance.Shutdown();
         }
         
