@@ -120,13 +120,10 @@ namespace SurfaceARDrone.SurfaceClient.Controls
 
         private void Tracker_Affine2DManipulationDelta(object sender, Affine2DOperationDeltaEventArgs e)
         {
-            
-            System.Windows.Point l_oPosition = e.ManipulationOrigin;
-
             // Deltas are dropped while the manipulation origin lies above or below the control, so
             // the value holds at its last reading. The origin is relative to this control, which
             // was passed to the processor.
-            if (l_oPosition.Y < 0 || e.ManipulationOrigin.Y > this.ActualHeight)
+            if (e.ManipulationOrigin.Y < 0 || e.ManipulationOrigin.Y > this.ActualHeight)
                 return;
 
              // The value is accumulated from deltas rather than recomputed from the finger
@@ -162,13 +159,12 @@ namespace SurfaceARDrone.SurfaceClient.Controls
         //Conversion en pourcentage des pixels
         private double GetPourcentagePixel(double p_dPixels)
         {
-            double l_dPixels = p_dPixels;
             double l_dHeight = ActualHeight / 2;
 
             // The *100 and /100 cancel out, giving pixels / half-height: 50 px at a height of 200
             // gives 0.5. At an ActualHeight of 0 this yields ±Infinity or NaN, which CoerceValue
             // turns into ±Sensibility or 0.
-            return ((l_dPixels * 100) / (l_dHeight)) / 100;
+            return ((p_dPixels * 100) / l_dHeight) / 100;
         }
 
         private void RaiseValueChange()

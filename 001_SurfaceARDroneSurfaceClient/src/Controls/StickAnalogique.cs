@@ -351,7 +351,7 @@ namespace SurfaceARDrone.SurfaceClient.Controls
             valueX /= Sensibility;
             valueY /= Sensibility;
 
-            Vector vecteurReference = Point.Subtract(new Point(valueX, valueY), default(Point));
+            Vector vecteurReference = new Vector(valueX, valueY);
             // A zero vector gives 0/0 = NaN, which is replaced by 0. Math.Sign then yields 0, so
             // the knob sits at the centre. Acos returns 0..π, so sin is never negative, and the y
             // direction comes only from Math.Sign(valueY).

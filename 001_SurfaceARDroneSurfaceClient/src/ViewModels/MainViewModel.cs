@@ -551,7 +551,7 @@ namespace SurfaceARDrone.SurfaceClient.ViewModels
                        this.Batterie = Convert.ToInt32(e.NavData.vbat_flying_percentage);
                        // Status "CTRL_DEFAULT" means emergency and any other status clears it, so
                        // the first packet overrides the StartEmergency setting.
-                       this.EmergencyMode = "CTRL_DEFAULT" == e.Status ? true : false;
+                       this.EmergencyMode = "CTRL_DEFAULT" == e.Status;
                      })));
         }
 

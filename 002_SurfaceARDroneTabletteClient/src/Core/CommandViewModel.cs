@@ -29,8 +29,7 @@ namespace SurfaceARDrone.TabletteClient.Core
             if (p_sParameter == null &&
                 InvalidateCanExecuteOnNullParameter)
             {
-                var dispatcher = Dispatcher.CurrentDispatcher;
-                dispatcher.BeginInvoke(new Action(() => this.InvalidateCanExecute()));
+                Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() => this.InvalidateCanExecute()));
                 return false;
             }
             else if (this.CanExecuteFunction != null)
@@ -48,7 +47,7 @@ namespace SurfaceARDrone.TabletteClient.Core
             {
                 this.ExecuteAction(this.AdaptParameter(p_sParameter));
                 // Raised only after an action actually ran.
-                if (this.AutoInvalidateCanExecute == true)
+                if (this.AutoInvalidateCanExecute)
                 {
                     this.InvalidateCanExecute();
                 }
