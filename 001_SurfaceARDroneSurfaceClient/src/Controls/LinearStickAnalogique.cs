@@ -198,15 +198,15 @@ namespace SurfaceARDrone.SurfaceClient.Controls
         private static object CoerceValue(DependencyObject p_oItem, object p_oBaseValue)
         {
             double l_dValue = (double)p_oBaseValue;
-            LinearStickAnalogique l_oCombo = p_oItem as LinearStickAnalogique;
+            LinearStickAnalogique l_oStick = p_oItem as LinearStickAnalogique;
 
             // NaN becomes 0. Everything else, including infinities, is clamped to ±Sensibility.
             if (double.IsNaN(l_dValue))
                 l_dValue = 0;
-            else if (l_dValue > l_oCombo.Sensibility)
-                l_dValue = l_oCombo.Sensibility;
-            else if (l_dValue < l_oCombo.Sensibility * -1)
-                l_dValue = l_oCombo.Sensibility * -1;
+            else if (l_dValue > l_oStick.Sensibility)
+                l_dValue = l_oStick.Sensibility;
+            else if (l_dValue < l_oStick.Sensibility * -1)
+                l_dValue = l_oStick.Sensibility * -1;
 
             return l_dValue;
         }

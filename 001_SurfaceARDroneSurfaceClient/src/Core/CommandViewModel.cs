@@ -19,9 +19,9 @@ namespace SurfaceARDrone.SurfaceClient.Core
         {
         }
 
-        public bool CanExecute(object p_sParameter)
+        public bool CanExecute(object p_oParameter)
         {
-            if (p_sParameter == null && InvalidateCanExecuteOnNullParameter)
+            if (p_oParameter == null && InvalidateCanExecuteOnNullParameter)
             {
                 // Report false for now and queue a re-query on the current dispatcher, so bindings
                 // ask again once a parameter arrives.
@@ -32,17 +32,17 @@ namespace SurfaceARDrone.SurfaceClient.Core
 
             if (CanExecuteFunction != null)
             {
-                return CanExecuteFunction(AdaptParameter(p_sParameter));
+                return CanExecuteFunction(AdaptParameter(p_oParameter));
             }
 
             return true;
         }
 
-        public void Execute(object p_sParameter)
+        public void Execute(object p_oParameter)
         {
             if (ExecuteAction != null)
             {
-                ExecuteAction(AdaptParameter(p_sParameter));
+                ExecuteAction(AdaptParameter(p_oParameter));
 
                 // Only reached when an action ran; with no ExecuteAction, nothing is invalidated.
                 if (AutoInvalidateCanExecute)
@@ -57,21 +57,21 @@ namespace SurfaceARDrone.SurfaceClient.Core
             OnCanExecuteChanged(EventArgs.Empty);
         }
 
-        protected virtual TParam AdaptParameter(object p_sParameter)
+        protected virtual TParam AdaptParameter(object p_oParameter)
         {
             if (AdaptParameterFunction != null)
             {
-                return AdaptParameterFunction(p_sParameter);
+                return AdaptParameterFunction(p_oParameter);
             }
 
-            if (p_sParameter is TParam)
+            if (p_oParameter is TParam)
             {
-                return (TParam)p_sParameter;
+                return (TParam)p_oParameter;
             }
 
             // Fallback conversion, e.g. the string "5" to int 5; throws when the value cannot be
             // converted, including null for value types.
-            return (TParam)Convert.ChangeType(p_sParameter, typeof(TParam));
+            return (TParam)Convert.ChangeType(p_oParameter, typeof(TParam));
         }
 
         protected virtual void OnCanExecuteChanged(EventArgs e)

@@ -558,7 +558,7 @@ namespace SurfaceARDrone.SurfaceClient.ViewModels
         /// <summary>
         /// Reset du drone
         /// </summary>
-        private void ResetDrone(object p_sParam)
+        private void ResetDrone(object p_oParam)
         {
             // When DroneEnable is not "1", every command does nothing, so the UI runs without a
             // drone.
@@ -571,7 +571,7 @@ namespace SurfaceARDrone.SurfaceClient.ViewModels
         /// <summary>
         /// Demarre le drone
         /// </summary>
-        private void StartDrone(object p_sParam)
+        private void StartDrone(object p_oParam)
         {
             if (DRONE_ACTIVATED)
             {
@@ -582,7 +582,7 @@ namespace SurfaceARDrone.SurfaceClient.ViewModels
         /// <summary>
         /// Arrete le drone
         /// </summary>
-        private void StopDrone(object p_sParam)
+        private void StopDrone(object p_oParam)
         {
             if (DRONE_ACTIVATED)
             {
@@ -593,8 +593,8 @@ namespace SurfaceARDrone.SurfaceClient.ViewModels
         /// <summary>
         /// Bouge la camera
         /// </summary>
-        /// <param name="p_sParam"></param>
-        private void SwitchCamera(object p_sParam)
+        /// <param name="p_oParam"></param>
+        private void SwitchCamera(object p_oParam)
         {
             if (!DRONE_ACTIVATED)
             {

@@ -22,11 +22,11 @@ namespace SurfaceARDrone.TabletteClient.Core
 
         #region ICommand
 
-        public bool CanExecute(object p_sParameter)
+        public bool CanExecute(object p_oParameter)
         {
             // A null parameter counts as not executable yet; queuing CanExecuteChanged makes bound
             // controls ask again once the parameter may be set.
-            if (p_sParameter == null &&
+            if (p_oParameter == null &&
                 InvalidateCanExecuteOnNullParameter)
             {
                 Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() => this.InvalidateCanExecute()));
@@ -34,18 +34,18 @@ namespace SurfaceARDrone.TabletteClient.Core
             }
             else if (this.CanExecuteFunction != null)
             {
-                return this.CanExecuteFunction(this.AdaptParameter(p_sParameter));
+                return this.CanExecuteFunction(this.AdaptParameter(p_oParameter));
             }
             return true;
         }
 
         public event EventHandler CanExecuteChanged;
 
-        public void Execute(object p_sParameter)
+        public void Execute(object p_oParameter)
         {
             if (this.ExecuteAction != null)
             {
-                this.ExecuteAction(this.AdaptParameter(p_sParameter));
+                this.ExecuteAction(this.AdaptParameter(p_oParameter));
                 // Raised only after an action actually ran.
                 if (this.AutoInvalidateCanExecute)
                 {
@@ -63,19 +63,19 @@ namespace SurfaceARDrone.TabletteClient.Core
             this.OnCanExecuteChanged(EventArgs.Empty);
         }
 
-        protected virtual TParam AdaptParameter(object p_sParameter)
+        protected virtual TParam AdaptParameter(object p_oParameter)
         {
             if (this.AdaptParameterFunction != null)
             {
-                return this.AdaptParameterFunction(p_sParameter);
+                return this.AdaptParameterFunction(p_oParameter);
             }
-            else if (p_sParameter is TParam)
+            else if (p_oParameter is TParam)
             {
-                return (TParam)p_sParameter;
+                return (TParam)p_oParameter;
             }
             // Fallback conversion: for int, the string "5" becomes 5; values that cannot be
             // converted throw.
-            return (TParam)Convert.ChangeType(p_sParameter, typeof(TParam));
+            return (TParam)Convert.ChangeType(p_oParameter, typeof(TParam));
         }
 
         protected virtual void OnCanExecuteChanged(EventArgs e)

@@ -18,11 +18,11 @@ namespace PriviZa.SurfaceV1Client.Core
         public event EventHandler CanExecuteChanged;
 
 
-        public bool CanExecute(object p_sParameter)
+        public bool CanExecute(object p_oParameter)
         {
             // A null parameter with this flag set returns false and queues CanExecuteChanged on
             // the current thread's dispatcher, so bound controls ask again later.
-            if (p_sParameter == null && InvalidateCanExecuteOnNullParameter)
+            if (p_oParameter == null && InvalidateCanExecuteOnNullParameter)
             {
                 // invalidate the command execution if the data context becomes null            
                 System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() => InvalidateCanExecute()));
@@ -35,15 +35,15 @@ namespace PriviZa.SurfaceV1Client.Core
                 return true;
             }
             
-            return CanExecuteFunction(AdaptParameter(p_sParameter));
+            return CanExecuteFunction(AdaptParameter(p_oParameter));
         }
 
-        public void Execute(object p_sParameter)
+        public void Execute(object p_oParameter)
         {
             // Without ExecuteAction nothing runs, and no invalidation happens either.
             if (ExecuteAction != null)
             {
-                ExecuteAction(AdaptParameter(p_sParameter));
+                ExecuteAction(AdaptParameter(p_oParameter));
 
                 if (AutoInvalidateCanExecute)
                 {
@@ -79,19 +79,19 @@ namespace PriviZa.SurfaceV1Client.Core
         /// A custom adapter wins, then a direct cast, then Convert.ChangeType. For example, "5"
         /// with TParam int gives 5. A failed conversion throws.
         /// </summary>
-        protected virtual TParam AdaptParameter(object p_sParameter)
+        protected virtual TParam AdaptParameter(object p_oParameter)
         {
             if (AdaptParameterFunction != null)
             {
-                return AdaptParameterFunction(p_sParameter);
+                return AdaptParameterFunction(p_oParameter);
             }
 
-            if (p_sParameter is TParam)
+            if (p_oParameter is TParam)
             {
-                return (TParam) p_sParameter;
+                return (TParam) p_oParameter;
             }
             
-            return (TParam) Convert.ChangeType(p_sParameter, typeof (TParam));
+            return (TParam) Convert.ChangeType(p_oParameter, typeof (TParam));
         }
 
         protected virtual void OnCanExecuteChanged(EventArgs e)
